@@ -64,6 +64,8 @@ namespace KNmPnfedBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // The channel being replaced is released first, so a reconnect does not leave it open.
+            if (com != null) { ((IClientChannel)com).Abort(); }
             ServiceWrapper<IAppServerWcfService> serviceWrapper = new ServiceWrapper<IAppServerWcfService>(valueA, valueB);
             com = serviceWrapper.Channel;
         }
@@ -91,11 +93,10 @@ namespace KNmPnfedBD
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj == null ? System.DBNull.Value : obj;
+                // The server may already have applied the delta, so a timeout is not retried.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -326,17 +327,17 @@ namespace KNmPnfedBD
             }
             catch (CommunicationException ex)
             {
-                // Connection failures during login return 0 with the exception text in p_txtError
-                // instead of throwing, so the caller must inspect p_txtError.
+                // Connection failures during login return 1, like a refused login, with the
+                // exception text in p_txtError instead of throwing.
                 p_data_out =0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -536,14 +537,10 @@ namespace KNmPnfedBD
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] pDataIN_2 = (System.Object[])pDataIN;
-                object[] pDataOUT_2;
-                int rta= com.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
-                pDataOUT = pDataOUT_2;
-                return rta;
+                // The server may already have run the SQL, so a timeout is not retried.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

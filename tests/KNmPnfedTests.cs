@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using KNmPnfedBD;
 using Xunit;
 
@@ -22,6 +24,20 @@ namespace KNmPnfedBD.Tests
             string error;
             Assert.Equal(0, server.EjecutarSQL(new object[] { sql }, out dataOut, out error));
             return (object[])dataOut;
+        }
+
+        /// <summary>
+        /// A connection with a one-second timeout to a table, lenta, whose every insert keeps the server busy
+        /// longer. Under Mono, a channel closed after a timeout stops the host taking sessions: hence a server of its own.
+        /// </summary>
+        private static KNmPnfed Lenta(Servidor propio)
+        {
+            KNmPnfed server = propio.Conectar();
+            Sql(server, "CREATE TABLE lenta(a); CREATE TABLE n AS WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 600) SELECT x FROM c; "
+                + "CREATE TRIGGER t AFTER INSERT ON lenta BEGIN SELECT count(*) FROM n a, n b, n c; END");
+            object com = typeof(KNmPnfed).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            return server;
         }
 
         [Fact]
@@ -49,7 +65,10 @@ namespace KNmPnfedBD.Tests
                 KNmPnfed server = propio.Conectar();
                 propio.Dispose();
                 propio.Iniciar();
-                Assert.Equal(new object[] { "7" }, Sql(server, "SELECT 7"));
+                // Mono reports the dropped session as a TimeoutException, which AS_GetRecords still retries.
+                int recsOut;
+                object parameters = DBNull.Value;
+                Assert.Equal("7", server.AS_GetRecords("", -1, out recsOut, 0, "SELECT 7", ref parameters, ref ownerData));
             }
         }
 
@@ -96,6 +115,12 @@ namespace KNmPnfedBD.Tests
 
                 Assert.NotEqual(DBNull.Value, server.AS_ApplyUpdates("clientes", "3\teva\n1\tana", 0, out errorCount, ref ownerData));
                 Assert.Equal(1, errorCount);
+
+                using (Servidor propio = new Servidor())
+                {
+                    Assert.Throws<COMException>(() => Lenta(propio).AS_ApplyUpdates("lenta", "1", 0, out errorCount, ref ownerData));
+                    Assert.Equal(new object[] { "1" }, Sql(propio.Conectar(), "SELECT count(*) FROM lenta"));
+                }
             }
         }
 
@@ -208,6 +233,12 @@ namespace KNmPnfedBD.Tests
                 string error;
                 Assert.Equal(1, server.EjecutarSQL(new object[] { "SELECT * FROM nada" }, out dataOut, out error));
                 Assert.Contains("no such table: nada", error);
+
+                using (Servidor propio = new Servidor())
+                {
+                    Assert.Throws<COMException>(() => Lenta(propio).EjecutarSQL(new object[] { "INSERT INTO lenta VALUES (1)" }, out dataOut, out error));
+                    Assert.Equal(new object[] { "1" }, Sql(propio.Conectar(), "SELECT count(*) FROM lenta"));
+                }
             }
         }
 
