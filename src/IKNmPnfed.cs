@@ -15,7 +15,7 @@ namespace KNmPnfedBD
         /// Selects the server endpoint; must be called first, because every other member needs the
         /// channel it creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// ProgramLogin.

@@ -34,8 +34,8 @@ namespace KNmPnfedBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Crea una nueva instancia de <see cref="KNmPnfed"/> clase.
         /// </summary>
@@ -49,7 +49,7 @@ namespace KNmPnfedBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA,this.g_valueB);
+            this.Set_Appserver(this.g_host,this.g_port);
             // A login result of 1 is treated as failure and stops the retry; the server error text
             // becomes the COM message.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new COMException(g_Txterror); }
@@ -60,13 +60,13 @@ namespace KNmPnfedBD
         /// Must be called before any other member, since every call goes through com. The arguments
         /// are stored so a reconnect uses the same endpoint.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The channel being replaced is released first, so a reconnect does not leave it open.
             if (com != null) { ((IClientChannel)com).Abort(); }
-            ServiceWrapper<IAppServerWcfService> serviceWrapper = new ServiceWrapper<IAppServerWcfService>(valueA, valueB);
+            ServiceWrapper<IAppServerWcfService> serviceWrapper = new ServiceWrapper<IAppServerWcfService>(host, port);
             com = serviceWrapper.Channel;
         }
 
