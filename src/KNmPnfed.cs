@@ -19,7 +19,7 @@ namespace KNmPnfedBD
     [ComVisible(true)]
     public class KNmPnfed : IKNmPnfed,Midas.IAppServer, IDisposable
     {
-        private KNmPnfedBD.ServiceReference.IAppServerWcfService com;
+        private IAppServerWcfService channel;
         /// <summary>
         /// Text appended to the exception type name when a dropped or timed-out session is reported
         /// to the caller instead of being retried.
@@ -57,7 +57,7 @@ namespace KNmPnfedBD
         }
 
         /// <summary>
-        /// Must be called before any other member, since every call goes through com. The arguments
+        /// Must be called before any other member, since every call goes through the channel. The arguments
         /// are stored so a reconnect uses the same endpoint.
         /// </summary>
         public void Set_Appserver(string host, string port)
@@ -65,9 +65,9 @@ namespace KNmPnfedBD
             g_host = host;
             g_port = port;
             // The channel being replaced is released first, so a reconnect does not leave it open.
-            if (com != null) { ((IClientChannel)com).Abort(); }
+            if (channel != null) { ((IClientChannel)channel).Abort(); }
             ServiceWrapper<IAppServerWcfService> serviceWrapper = new ServiceWrapper<IAppServerWcfService>(host, port);
-            com = serviceWrapper.Channel;
+            channel = serviceWrapper.Channel;
         }
 
         #endregion Constructors
@@ -76,7 +76,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives a variant it can
                 // test instead of an empty reference.
                 return obj == null ? System.DBNull.Value : obj;
@@ -90,7 +90,7 @@ namespace KNmPnfedBD
                 // The retry runs outside the try, so a second failure reaches the caller as a raw
                 // WCF exception, not a COMException.
                 InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object obj = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
             catch (TimeoutException ex)
@@ -133,7 +133,7 @@ namespace KNmPnfedBD
             try
             {
                 
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 // The caller's Params is cleared to an empty string after the call; values
                 // returned in Params2 are not passed back.
                 Params = "";
@@ -146,14 +146,14 @@ namespace KNmPnfedBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 Params = "";
                 return obj;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
+                object obj = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Params2, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -179,7 +179,7 @@ namespace KNmPnfedBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, Data2);
+                return channel.AS_DataRequest(ProviderName, Data2);
             }
             catch (FaultException ex)
             {
@@ -188,7 +188,7 @@ namespace KNmPnfedBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, Data2);
+                return channel.AS_DataRequest(ProviderName, Data2);
             }
             catch (TimeoutException ex)
             {
@@ -207,7 +207,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -216,7 +216,7 @@ namespace KNmPnfedBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -233,7 +233,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -242,7 +242,7 @@ namespace KNmPnfedBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -259,7 +259,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -268,7 +268,7 @@ namespace KNmPnfedBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -285,7 +285,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -317,7 +317,7 @@ namespace KNmPnfedBD
                 g_data_in = p_data_in;
                 object[] data_in = (System.Object[])p_data_in;
                 object[] data_out;
-                int rta = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                int rta = channel.ProgramLogin(data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return rta;
             }
@@ -362,7 +362,7 @@ namespace KNmPnfedBD
             try
             {
                 object[] pDataOUT_2;
-                int rta = com.Generic(pDataIN_2, out pDataOUT_2);
+                int rta = channel.Generic(pDataIN_2, out pDataOUT_2);
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
@@ -388,7 +388,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -412,7 +412,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -439,7 +439,7 @@ namespace KNmPnfedBD
             {
                 object[] pArrPrograma_2 = (System.Object[])pArrPrograma;
                 object[] pDataOUT_2;
-                com.BuscarPathProgramaArreglo(pArrPrograma_2, pStParams,
+                channel.BuscarPathProgramaArreglo(pArrPrograma_2, pStParams,
                                 pStTipUsua, pStCodUsua, out pDataOUT_2);
                 pDataOUT = pDataOUT_2;
             }
@@ -466,7 +466,7 @@ namespace KNmPnfedBD
             try
             {
                 object[] pDataIN_2 = (System.Object[])pDataIN;
-                int rta = com.GenerarRMT(pDataIN_2);
+                int rta = channel.GenerarRMT(pDataIN_2);
                 return rta;
             }
             catch (FaultException ex)
@@ -492,7 +492,7 @@ namespace KNmPnfedBD
             try
             {
                 object[] pDataIN_2 = (System.Object[])pDataIN;
-                com.AsignaEmpresa(pDataIN_2);
+                channel.AsignaEmpresa(pDataIN_2);
             }
             catch (FaultException ex)
             {
@@ -518,7 +518,7 @@ namespace KNmPnfedBD
             {
                 object[] pDataIN_2 = (System.Object[])pDataIN;
                 object[] pDataOUT_2;
-                int rta= com.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
+                int rta= channel.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
@@ -533,7 +533,7 @@ namespace KNmPnfedBD
                 // reached the server the SQL may run twice.
                 object[] pDataIN_2 = (System.Object[])pDataIN;
                 object[] pDataOUT_2;
-                int rta= com.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
+                int rta= channel.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
@@ -570,9 +570,9 @@ namespace KNmPnfedBD
         {
             // A faulted WCF channel throws on Close, so it is aborted instead; any other state is
             // closed gracefully.
-            if (this.com != null)
+            if (this.channel != null)
             {
-                IClientChannel clientChannel = this.com as IClientChannel;
+                IClientChannel clientChannel = this.channel as IClientChannel;
                 if (clientChannel.State == CommunicationState.Faulted)
                 {
               

@@ -35,8 +35,8 @@ namespace KNmPnfedBD.Tests
             KNmPnfed server = propio.Conectar();
             Sql(server, "CREATE TABLE lenta(a); CREATE TABLE n AS WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 600) SELECT x FROM c; "
                 + "CREATE TRIGGER t AFTER INSERT ON lenta BEGIN SELECT count(*) FROM n a, n b, n c; END");
-            object com = typeof(KNmPnfed).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
-            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            object channel = typeof(KNmPnfed).GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromSeconds(1);
             return server;
         }
 
