@@ -66,8 +66,7 @@ namespace KNmPnfedBD
             g_port = port;
             // The channel being replaced is released first, so a reconnect does not leave it open.
             if (channel != null) { ((IClientChannel)channel).Abort(); }
-            ServiceWrapper<IAppServerWcfService> serviceWrapper = new ServiceWrapper<IAppServerWcfService>(host, port);
-            channel = serviceWrapper.Channel;
+            channel = new ServiceWrapper<IAppServerWcfService>(host, port).Channel;
         }
 
         #endregion Constructors
@@ -315,9 +314,8 @@ namespace KNmPnfedBD
                 // Stored before the call so InicializaServer can replay this same login after a
                 // reconnect.
                 g_data_in = p_data_in;
-                object[] data_in = (System.Object[])p_data_in;
                 object[] data_out;
-                int rta = channel.ProgramLogin(data_in, out data_out, out p_txtError);
+                int rta = channel.ProgramLogin((System.Object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return rta;
             }
@@ -437,9 +435,8 @@ namespace KNmPnfedBD
             {
             try
             {
-                object[] pArrPrograma_2 = (System.Object[])pArrPrograma;
                 object[] pDataOUT_2;
-                channel.BuscarPathProgramaArreglo(pArrPrograma_2, pStParams,
+                channel.BuscarPathProgramaArreglo((System.Object[])pArrPrograma, pStParams,
                                 pStTipUsua, pStCodUsua, out pDataOUT_2);
                 pDataOUT = pDataOUT_2;
             }
@@ -465,9 +462,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                object[] pDataIN_2 = (System.Object[])pDataIN;
-                int rta = channel.GenerarRMT(pDataIN_2);
-                return rta;
+                return channel.GenerarRMT((System.Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -491,8 +486,7 @@ namespace KNmPnfedBD
         {
             try
             {
-                object[] pDataIN_2 = (System.Object[])pDataIN;
-                channel.AsignaEmpresa(pDataIN_2);
+                channel.AsignaEmpresa((System.Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -516,9 +510,8 @@ namespace KNmPnfedBD
             {
             try
             {
-                object[] pDataIN_2 = (System.Object[])pDataIN;
                 object[] pDataOUT_2;
-                int rta= channel.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
+                int rta= channel.EjecutarSQL((System.Object[])pDataIN, out pDataOUT_2, out pStError);
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
@@ -531,9 +524,8 @@ namespace KNmPnfedBD
                 InicializaServer();
                 // The retry repeats the cast and call after reconnecting; if the first attempt
                 // reached the server the SQL may run twice.
-                object[] pDataIN_2 = (System.Object[])pDataIN;
                 object[] pDataOUT_2;
-                int rta= channel.EjecutarSQL(pDataIN_2, out pDataOUT_2, out pStError);
+                int rta= channel.EjecutarSQL((System.Object[])pDataIN, out pDataOUT_2, out pStError);
                 pDataOUT = pDataOUT_2;
                 return rta;
             }
