@@ -33,7 +33,7 @@ namespace KNmPnfedBD
         /// </summary>
         private object g_data_in;
         private object g_data_out;
-        private string g_Txterror;
+        private string g_txtError;
         private string g_host;
         private string g_port;
         /// <summary>
@@ -52,7 +52,7 @@ namespace KNmPnfedBD
             this.Set_Appserver(this.g_host,this.g_port);
             // A login result of 1 is treated as failure and stops the retry; the server error text
             // becomes the COM message.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new COMException(g_Txterror); }
+            if (ProgramLogin(g_data_in, out g_data_out, out g_txtError) == 1) { throw new COMException(g_txtError); }
             return;
         }
 
